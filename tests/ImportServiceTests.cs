@@ -17,7 +17,7 @@ namespace Huxley.Services.ImportExport.Tests
     /// </summary>
     public class ImportServiceTests
     {
-        private static PropertyMapping[] Map(params string[] properties)
+        internal static PropertyMapping[] Map(params string[] properties)
         {
             return properties.Select((property, column) => new PropertyMapping { Property = property, ColumnNumber = column }).ToArray();
         }

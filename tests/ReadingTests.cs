@@ -100,8 +100,7 @@ namespace Huxley.Services.ImportExport.Tests
         {
             var item = new Item { Child = new Item(), Lines = new List<Item> { new Item() } };
             var formatter = new LineImportFormatter<Item>();
-            var mappings = new[] { "Name", "Inactive", "Account", "Price", "Weight", "Date", "Day", "Child.Name", "Lines.Price" }
-                .Select((property, column) => new PropertyMapping { Property = property, ColumnNumber = column });
+            var mappings = ImportServiceTests.Map("Name", "Inactive", "Account", "Price", "Weight", "Date", "Day", "Child.Name", "Lines.Price");
 
             using (var data = Open("Widget,N,12,\"1,234.50\",0.5,2026-01-31,Friday,Nut,3", new CSVFormatProvider(), false))
             {
