@@ -51,6 +51,11 @@ namespace Huxley.Services.ImportExport
                     targetEntity = prop.GetValue(targetEntity, null);
                     prop = prop.PropertyType.GetProperty(propName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 }
+
+                if (prop == null)
+                {
+                    break;
+                }
             }
 
             // Also reached when an intermediate value is null or any segment is not found.

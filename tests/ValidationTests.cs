@@ -73,6 +73,17 @@ namespace Huxley.Services.ImportExport.Tests
         }
 
         [Fact]
+        public void BlankColumnKeepsTheNullValueOfAnExistingEntity()
+        {
+            string value = "";
+
+            var results = ManagerWith("ReplaceNullOrEmpty", "Unnamed").Validate(ImportAction.Update, ref value, "Name", new Item());
+
+            Assert.Equal("", value);
+            Assert.Empty(results);
+        }
+
+        [Fact]
         public void ActionSelectsRulesOfItsPropertyThatAreActive()
         {
             var manager = new ImportValidationManager<Item>(null);

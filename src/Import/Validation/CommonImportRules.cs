@@ -100,8 +100,7 @@ namespace Huxley.Services.ImportExport.Import.Validation
                 }
                 else 
                 {
-                    // Throws if the stored property value is null.
-                    value = (Utilities.GetPropertyValue(e.ExistingEntity, e.Rule.PropertyName)).ToString();
+                    value = Convert.ToString(Utilities.GetPropertyValue(e.ExistingEntity, e.Rule.PropertyName));
                     if (!String.IsNullOrEmpty(value))
                     {
                         e.Result.Code = ValidationCodes.SetDefaultValue;
