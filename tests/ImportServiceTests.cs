@@ -12,8 +12,8 @@ using Xunit;
 namespace Huxley.Services.ImportExport.Tests
 {
     /// <summary>
-    /// Jobs 6 and 9 to 11: look-up rules and the validating service over the host stand-in's
-    /// company file, the import result and the property settings.
+    /// Look-up rules and the validating service over the host stand-in's company file, the import
+    /// result and the property settings.
     /// </summary>
     public class ImportServiceTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Huxley.Services.ImportExport.Tests
 {
     /// <summary>
-    /// Jobs 1 to 4: line codecs, the import file reader and the formatter.
+    /// Line codecs, the import file reader and the formatter.
     /// </summary>
     public class ReadingTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Huxley.Services.ImportExport.Tests
 {
     /// <summary>
-    /// Jobs 5, 7 and 8: value rules, the company policy and business rules, run by the manager.
+    /// Value rules, the company policy and business rules, run by the manager.
     /// </summary>
     public class ValidationTests
     {
