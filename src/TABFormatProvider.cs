@@ -26,8 +26,7 @@ namespace Huxley.Services.ImportExport
             {
                 // No quoting or escaping: every tab splits, so a field that contains a tab decodes
                 // as two fields.
-                var array = line.Split('\t');
-                return new List<string>(array);
+                return new List<string>(line.Split('\t'));
             }
             catch (System.Exception e)
             {

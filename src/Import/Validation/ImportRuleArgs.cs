@@ -27,8 +27,7 @@ namespace Huxley.Services.ImportExport.Import.Validation
         {
             get
             {
-                var result = Results.FirstOrDefault();
-                return result;
+                return Results.FirstOrDefault();
             }
         }
 

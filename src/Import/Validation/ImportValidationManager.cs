@@ -25,8 +25,7 @@ namespace Huxley.Services.ImportExport.Import.Validation
         {
             get
             {
-                var rules = _ruleList.Where(r => r.IsActive);
-                return rules;
+                return _ruleList.Where(r => r.IsActive);
             }
         }
 
@@ -34,8 +33,7 @@ namespace Huxley.Services.ImportExport.Import.Validation
         {
             get
             {
-                var rules = _ruleList.Where(r => r.IsActive && r.BusinessRuleHandler != null);
-                return rules;
+                return _ruleList.Where(r => r.IsActive && r.BusinessRuleHandler != null);
             }
         }
 
@@ -43,8 +41,7 @@ namespace Huxley.Services.ImportExport.Import.Validation
         {
             get
             {
-                var rules = _ruleList.Where(r => r.IsActive && r.ImportRuleHandler != null);
-                return rules;
+                return _ruleList.Where(r => r.IsActive && r.ImportRuleHandler != null);
             }
         }
 
