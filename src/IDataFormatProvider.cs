@@ -9,7 +9,7 @@ namespace Huxley.Services.ImportExport
     public interface IDataFormatProvider
     {
         /// <summary>
-        /// The string that will indiciate to the formatter what provider to use (eg CSV, TAB)
+        /// The string that will indicate to the formatter what provider to use (eg CSV, TAB)
         /// </summary>
         string Type { get; }
 

@@ -93,7 +93,7 @@ namespace Huxley.Services.ImportExport.Import
         }
 
         /// <summary>
-        /// Derived klasses whould override this to gate which Duplicate check modes make sense during import
+        /// Derived classes should override this to gate which Duplicate check modes make sense during import
         /// </summary>
         /// <param name="identifyBy">the current identify by used for import</param>
         /// <returns></returns>
